@@ -381,9 +381,9 @@ public class frmMain : System.Windows.Forms.Form {
 	private void GetPathHistory() {
 		cboPath.Items.Clear();
 		// An empty cache file is created on first run, so the read below has something to open.
-		if (!File.Exists(Application.StartupPath.ToString() +"\\logLady.cache")) {
+		if (!File.Exists("logLady.cache")) {
 			try {
-				StreamWriter sw = new StreamWriter(Application.StartupPath.ToString() +"\\logLady.cache");
+				StreamWriter sw = new StreamWriter("logLady.cache");
 				sw.Close();
 				sw.Dispose();
 			} catch (Exception) {
