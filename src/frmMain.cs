@@ -333,6 +333,7 @@ public class frmMain : System.Windows.Forms.Form {
             // 
             // chkAutoFilter
             // 
+            this.chkAutoFilter.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left)));
             this.chkAutoFilter.AutoSize = true;
             this.chkAutoFilter.Location = new System.Drawing.Point(550, 647);
             this.chkAutoFilter.Name = "chkAutoFilter";
@@ -402,10 +403,11 @@ public class frmMain : System.Windows.Forms.Form {
 	private void GetData() {
 		if (cboPath.SelectedIndex >= 0) {
 			string Path = cboPath.SelectedItem.ToString();
-			lblNoLogs.Text = lsvFiles.CheckedItems.Count.ToString() +" of "+ lsvFiles.Items.Count.ToString() +" Files Selected";
 			lblDGRVStatus.Text = "Searching directory for files...";
 			try {
 				DirectoryInfo DIR = new DirectoryInfo(Path);
+				if (!DIR.Exists)
+					throw new DirectoryNotFoundException();
 				lsvFiles.Items.Clear();
 				// Each pattern is listed separately. The list view sorts items itself, so the
 				// order of the three loops does not affect the display.
@@ -448,6 +450,7 @@ public class frmMain : System.Windows.Forms.Form {
 				DeletePathFromHistory(Path);
 			}
 			lblDGRVStatus.Text = lsvFiles.Items.Count.ToString() + " Available items found in current directory";
+			lblNoLogs.Text = lsvFiles.CheckedItems.Count.ToString() +" of "+ lsvFiles.Items.Count.ToString() +" Files Selected";
 		}
 	}
 	
@@ -524,9 +527,6 @@ public class frmMain : System.Windows.Forms.Form {
 				}
 			} catch (Exception exc) {
 				MessageBox.Show(exc.Message, "Error reading file(s)...");
-				// A file that cannot be opened stops the loop, so the remaining checked files are
-				// not read.
-				break;
 			}
 		}
 		// The view is bound only after every file has been read, so the grid is filled in one

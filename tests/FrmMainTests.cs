@@ -35,6 +35,27 @@ public class FrmMainTests {
 		Application.DoEvents();
 	}
 
+	// Starts with these paths in logLady.cache.
+	void StartWith(params string[] history) {
+		File.WriteAllLines("logLady.cache", history);
+		Start();
+	}
+
+	// Writes a new folder under the test's directory; each file holds two lines that name it.
+	string Folder(string name, params string[] files) {
+		string path = Path.Combine(workDir, name);
+		Directory.CreateDirectory(path);
+		foreach (string file in files)
+			File.WriteAllLines(Path.Combine(path, file), new[] { file + " one", file + " two" });
+		return path;
+	}
+
+	// Picks path from the Working Directory list, as the user does.
+	void Open(string path) {
+		Get<ComboBox>("cboPath").SelectedItem = path;
+		Raise("cboPath_SelectionChangeCommitted");
+	}
+
 	T Get<T>(string field) {
 		return (T)typeof(frmMain).GetField(field, Private).GetValue(form);
 	}
@@ -80,6 +101,38 @@ public class FrmMainTests {
 		File.WriteAllLines("logLady.cache", new[] { "/one", "/two" });
 		Start();
 		CollectionAssert.AreEqual(new[] { "/one", "/two" }, Get<ComboBox>("cboPath").Items);
+	}
+
+	[Test]
+	public void VanishedFolderIsReportedAndDroppedFromHistory() {
+		string kept = Folder("kept", "a.log");
+		string gone = Path.Combine(workDir, "gone");
+		StartWith(gone, kept);
+		Assert.AreEqual(1, ClosingMessageBoxes(() => Open(gone)));
+		CollectionAssert.AreEqual(new[] { kept }, File.ReadAllLines("logLady.cache"));
+		CollectionAssert.AreEqual(new[] { kept }, Get<ComboBox>("cboPath").Items);
+	}
+
+	[Test]
+	public void SelectedCountFollowsTheNewFolder() {
+		string three = Folder("three", "a.log", "b.log", "c.log");
+		string one = Folder("one", "d.log");
+		StartWith(three, one);
+		Open(three);
+		Raise("btnSelectAll_Click");
+		Open(one);
+		Assert.AreEqual("0 of 1 Files Selected", Get<Label>("lblNoLogs").Text);
+	}
+
+	[Test]
+	public void UnreadableFileIsReportedAndTheOthersAreRead() {
+		string logs = Folder("logs", "a.log", "b.log", "c.log");
+		StartWith(logs);
+		Open(logs);
+		Raise("btnSelectAll_Click");
+		File.Delete(Path.Combine(logs, "b.log"));
+		Assert.AreEqual(1, ClosingMessageBoxes(() => Raise("btnStart_Click")));
+		Assert.AreEqual(4, Get<DataGridView>("dgrvResult").Rows.Count);
 	}
 }
 }
