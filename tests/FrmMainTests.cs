@@ -1,5 +1,6 @@
 namespace priromex.LogLady.Tests {
 using System;
+using System.Data;
 using System.IO;
 using System.Reflection;
 using System.Windows.Forms;
@@ -56,12 +57,46 @@ public class FrmMainTests {
 		Raise("cboPath_SelectionChangeCommitted");
 	}
 
+	// Opens the folder, ticks all its files and reads them.
+	void ReadAll(string path) {
+		StartWith(path);
+		Open(path);
+		Raise("btnSelectAll_Click");
+		Raise("btnStart_Click");
+	}
+
+	string[] Listed() {
+		ListView lsvFiles = Get<ListView>("lsvFiles");
+		string[] names = new string[lsvFiles.Items.Count];
+		for (int i = 0; i < names.Length; i++)
+			names[i] = lsvFiles.Items[i].Text;
+		return names;
+	}
+
+	string Status() {
+		return Get<Label>("lblDGRVStatus").Text;
+	}
+
+	string SelectedCount() {
+		return Get<Label>("lblNoLogs").Text;
+	}
+
+	DataView View() {
+		return Get<DataView>("DV");
+	}
+
+	// Types the phrase and presses the Filter button.
+	void FilterBy(string phrase) {
+		Get<TextBox>("tbxFilterPhrase").Text = phrase;
+		Raise("btnFilter_Click");
+	}
+
 	T Get<T>(string field) {
 		return (T)typeof(frmMain).GetField(field, Private).GetValue(form);
 	}
 
-	object Call(string method, params object[] args) {
-		return typeof(frmMain).GetMethod(method, Private).Invoke(form, args);
+	void Call(string method, params object[] args) {
+		typeof(frmMain).GetMethod(method, Private).Invoke(form, args);
 	}
 
 	// Calls an event handler as the user's click or key does.
@@ -121,7 +156,7 @@ public class FrmMainTests {
 		Open(three);
 		Raise("btnSelectAll_Click");
 		Open(one);
-		Assert.AreEqual("0 of 1 Files Selected", Get<Label>("lblNoLogs").Text);
+		Assert.AreEqual("0 of 1 Files Selected", SelectedCount());
 	}
 
 	[Test]
@@ -132,7 +167,146 @@ public class FrmMainTests {
 		Raise("btnSelectAll_Click");
 		File.Delete(Path.Combine(logs, "b.log"));
 		Assert.AreEqual(1, ClosingMessageBoxes(() => Raise("btnStart_Click")));
+		Assert.AreEqual(4, View().Count);
+	}
+
+	[Test]
+	public void OpenFolderListsTheLogKindsSorted() {
+		string logs = Folder("logs", "c.xml", "b.log", "a.txt", "d.dat");
+		StartWith(logs);
+		Open(logs);
+		CollectionAssert.AreEqual(new[] { "a.txt", "b.log", "c.xml" }, Listed());
+		Assert.AreEqual("3 Available items found in current directory", Status());
+		Assert.AreEqual("0 of 3 Files Selected", SelectedCount());
+	}
+
+	// btnBrowse_Click hands the folder dialog's choice to GetData and SavePathHistory.
+	[Test]
+	public void BrowsedFolderIsListedAndSavedOnce() {
+		string logs = Folder("logs", "a.log");
+		Start();
+		ComboBox cboPath = Get<ComboBox>("cboPath");
+		cboPath.Items.Add(logs);
+		cboPath.SelectedIndex = 0;
+		Call("GetData");
+		Call("SavePathHistory", logs);
+		Call("SavePathHistory", logs);
+		CollectionAssert.AreEqual(new[] { "a.log" }, Listed());
+		CollectionAssert.AreEqual(new[] { logs }, File.ReadAllLines("logLady.cache"));
+	}
+
+	[Test]
+	public void FileKindsSwitchBetweenAllFilesAndLogKinds() {
+		string logs = Folder("logs", "a.log", "b.dat");
+		StartWith(logs);
+		Open(logs);
+		Get<RadioButton>("rbuShowAllFiles").Checked = true;
+		CollectionAssert.AreEqual(new[] { "a.log", "b.dat" }, Listed());
+		Get<RadioButton>("rbuShowLogsOnly").Checked = true;
+		CollectionAssert.AreEqual(new[] { "a.log" }, Listed());
+	}
+
+	[Test]
+	public void SelectAllTogglesEveryTickAndTheCountFollows() {
+		string logs = Folder("logs", "a.log", "b.log");
+		StartWith(logs);
+		Open(logs);
+		Raise("btnSelectAll_Click");
+		Assert.AreEqual("2 of 2 Files Selected", SelectedCount());
+		Raise("btnSelectAll_Click");
+		Assert.AreEqual("0 of 2 Files Selected", SelectedCount());
+		Get<ListView>("lsvFiles").Items[1].Checked = true;
+		Assert.AreEqual("1 of 2 Files Selected", SelectedCount());
+	}
+
+	[Test]
+	public void ReadSelectedFillsTheGridWithLinesNumberedPerFile() {
+		string logs = Folder("logs", "a.log", "b.log");
+		StartWith(logs);
+		Open(logs);
+		Raise("btnStart_Click");
+		Assert.AreEqual("No Files Selected", Status());
+		Raise("btnSelectAll_Click");
+		Raise("btnStart_Click");
+		Assert.AreEqual("Displaying: 4 Rows from 2 Selected files", Status());
+		CollectionAssert.AreEqual(new[] { "b.log", "1", "b.log one" }, View()[2].Row.ItemArray);
 		Assert.AreEqual(4, Get<DataGridView>("dgrvResult").Rows.Count);
+		CollectionAssert.AreEqual(new[] { "All Columns", "FileName", "Line", "Text" }, Get<ComboBox>("cboFilterColumn").Items);
+	}
+
+	[Test]
+	public void FilterButtonAndEnterKeepTheRowsHoldingThePhrase() {
+		ReadAll(Folder("logs", "a.log", "b.log"));
+		FilterBy("two");
+		Assert.AreEqual("Filter Matched: 2 Rows (of 4 possible) in 2 files", Status());
+		Get<TextBox>("tbxFilterPhrase").Text = "a.log one";
+		Raise("txtKey_KeyDown", new KeyEventArgs(Keys.Return));
+		Assert.AreEqual(1, View().Count);
+	}
+
+	[Test]
+	public void FilterPhraseMatchesQuotesWildcardsAndBracketsLiterally() {
+		string logs = Path.Combine(workDir, "odd.log");
+		File.WriteAllLines(logs, new[] { "100% sure", "100 sure", "it's [x]", "its x", "a*b", "ab" });
+		ReadAll(workDir);
+		foreach (string phrase in new[] { "0% s", "'s [x]", "*", "]" }) {
+			Assert.AreEqual(0, ClosingMessageBoxes(() => FilterBy(phrase)), phrase);
+			Assert.AreEqual(1, View().Count, phrase);
+		}
+	}
+
+	[Test]
+	public void FilterColumnNarrowsWhereThePhraseIsSought() {
+		ReadAll(Folder("logs", "a.log", "b.log"));
+		FilterBy("1");
+		Assert.AreEqual(2, View().Count);
+		Get<ComboBox>("cboFilterColumn").SelectedItem = "Text";
+		FilterBy("1");
+		Assert.AreEqual(0, View().Count);
+	}
+
+	[Test]
+	public void FilterLeavesAnEmptyGridAlone() {
+		Start();
+		Assert.AreEqual(0, ClosingMessageBoxes(() => FilterBy("x")));
+		Assert.AreEqual("Status", Status());
+	}
+
+	[Test]
+	public void AutoFilterWarnsOnceThenFiltersOnEveryChange() {
+		ReadAll(Folder("logs", "a.log", "b.log"));
+		Assert.AreEqual(1, ClosingMessageBoxes(() => Get<CheckBox>("chkAutoFilter").Checked = true));
+		Assert.IsFalse(Get<Button>("btnFilter").Enabled);
+		Get<TextBox>("tbxFilterPhrase").Text = "two";
+		Assert.AreEqual(2, View().Count);
+		Get<ComboBox>("cboFilterColumn").SelectedItem = "FileName";
+		Assert.AreEqual(0, View().Count);
+	}
+
+	// btnSaveResults_Click hands the save dialog's file name to SaveResults.
+	[Test]
+	public void ExportWritesTheShownRowsOnlyAndNothingWhenNoneAreShown() {
+		ReadAll(Folder("logs", "a.log", "b.log"));
+		FilterBy("two");
+		Call("SaveResults", "shown.csv");
+		CollectionAssert.AreEqual(new[] { "FileName;Line;Text;", "a.log;2;a.log two;", "b.log;2;b.log two;" }, File.ReadAllLines("shown.csv"));
+		FilterBy("three");
+		Call("SaveResults", "none.csv");
+		Assert.IsFalse(File.Exists("none.csv"));
+	}
+
+	[Test]
+	public void GrowingTheWindowWidensTextAndKeepsTheControlsUnderTheGrid() {
+		ReadAll(Folder("logs", "a.log"));
+		form.Width += 200;
+		form.Height += 150;
+		Application.DoEvents();
+		DataGridView grid = Get<DataGridView>("dgrvResult");
+		Assert.AreEqual(100, grid.Columns["FileName"].Width);
+		Assert.AreEqual(30, grid.Columns["Line"].Width);
+		Assert.AreEqual(grid.Width - 149, grid.Columns["Text"].Width);
+		foreach (string control in new[] { "cboFilterColumn", "tbxFilterPhrase", "btnFilter", "chkAutoFilter" })
+			Assert.Greater(Get<Control>(control).Top, grid.Bottom, control);
 	}
 }
 }
