@@ -630,7 +630,8 @@ public class frmMain : System.Windows.Forms.Form {
 		if (HistoryFound == false) {
 			using (StreamWriter sw = new StreamWriter("logLady.cache", true)) {
 				sw.WriteLine(path);
-				cboPath.Items.Add(path);
+				if (!cboPath.Items.Contains(path))
+					cboPath.Items.Add(path);
 			}
 			cboPath.SelectedItem = path;
 		}
@@ -638,10 +639,12 @@ public class frmMain : System.Windows.Forms.Form {
 	
 	private void DeletePathFromHistory(string path) {
 		string tmp;
+		new StreamWriter("~logLady.cache").Close();
 		using (StreamReader sr = new StreamReader("logLady.cache")) {
 			while (sr.Peek() > -1) {
-				// Every line except the one matching path is appended to a temporary file. That
-				// file then overwrites the cache, and the combo box is reloaded from it.
+				// Every line except the one matching path is appended to a temporary file, made
+				// empty above. That file then overwrites the cache, and the combo box is reloaded
+				// from it.
 				using (StreamWriter sw = new StreamWriter("~logLady.cache", true)) {
 					tmp = sr.ReadLine();
 					if (tmp != path) {
@@ -658,7 +661,7 @@ public class frmMain : System.Windows.Forms.Form {
 	private void SaveResults(string fileName) {
 		// Only the rows visible through the current filter are exported. A header line of column
 		// names comes first, and every value, including the last in a line, is followed by a
-		// semicolon.
+		// semicolon. A value holding a semicolon or a quote is quoted, its quotes doubled.
 		DataView DView = DV;
 		// With no visible rows, nothing is written and no file is created.
 		if (DView.Count < 1)
@@ -673,7 +676,10 @@ public class frmMain : System.Windows.Forms.Form {
 			for(int i=0;i<DView.Count;i++) {
 				RowView = DView[i];
 				foreach(DataColumn Clmn in RowView.Row.Table.Columns) {
-					sw.Write(RowView[Clmn.ToString()]);
+					string Value = RowView[Clmn.ToString()].ToString();
+					if (Value.IndexOf(';') >= 0 || Value.IndexOf('"') >= 0)
+						Value = "\"" + Value.Replace("\"", "\"\"") + "\"";
+					sw.Write(Value);
 					sw.Write(";");
 				}
 				sw.WriteLine();

@@ -146,6 +146,12 @@ public class FrmMainTests {
 		Assert.AreEqual(1, ClosingMessageBoxes(() => Open(gone)));
 		CollectionAssert.AreEqual(new[] { kept }, File.ReadAllLines("logLady.cache"));
 		CollectionAssert.AreEqual(new[] { kept }, Get<ComboBox>("cboPath").Items);
+
+		// A browsed folder that listed nothing is in the list but not in the empty cache.
+		File.WriteAllText("logLady.cache", "");
+		Get<ComboBox>("cboPath").Items.Add(gone);
+		Assert.AreEqual(1, ClosingMessageBoxes(() => Open(gone)));
+		Assert.AreEqual(0, Get<ComboBox>("cboPath").Items.Count);
 	}
 
 	[Test]
