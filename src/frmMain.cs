@@ -704,12 +704,13 @@ public class frmMain : System.Windows.Forms.Form {
 
 	private void btnBrowse_Click(object sender, EventArgs e) {
 		if (folderDialog.ShowDialog() == DialogResult.OK) {
-			cboPath.Items.Add(folderDialog.SelectedPath.ToString());
-			cboPath.SelectedIndex = cboPath.Items.Count - 1;
+			if (!cboPath.Items.Contains(folderDialog.SelectedPath))
+				cboPath.Items.Add(folderDialog.SelectedPath.ToString());
+			cboPath.SelectedItem = folderDialog.SelectedPath;
 			ClearResults();
 			GetData();
 			// A folder is kept in history only when it listed at least one file. The browsed path
-			// is still added to the combo box for this session either way.
+			// is still listed in the combo box, once, for this session either way.
 			if (lsvFiles.Items.Count != 0) {
 				SavePathHistory(folderDialog.SelectedPath);
 			}
