@@ -151,7 +151,7 @@ public class frmMain : System.Windows.Forms.Form {
             this.tbxFilterPhrase.Size = new System.Drawing.Size(248, 20);
             this.tbxFilterPhrase.TabIndex = 7;
             this.tbxFilterPhrase.TextChanged += new System.EventHandler(this.tbxFilterPhrase_TextChanged);
-            this.tbxFilterPhrase.KeyDown += new System.Windows.Forms.KeyEventHandler(this.txtKey_KeyDown);
+            this.tbxFilterPhrase.KeyDown += new System.Windows.Forms.KeyEventHandler(this.tbxFilterPhrase_KeyDown);
             // 
             // btnFilter
             // 
@@ -761,7 +761,7 @@ public class frmMain : System.Windows.Forms.Form {
 		btnStart.Enabled = true;
 	}
 
-	private void txtKey_KeyDown(object sender, KeyEventArgs e) {
+	private void tbxFilterPhrase_KeyDown(object sender, KeyEventArgs e) {
 		// Enter applies the filter even when AutoFilter is off.
 		if (e.KeyData == Keys.Return) {
 			FilterResults();

@@ -246,7 +246,7 @@ public class FrmMainTests {
 		FilterBy("two");
 		Assert.AreEqual("Filter Matched: 2 Rows (of 4 possible) in 2 files", Status());
 		Get<TextBox>("tbxFilterPhrase").Text = "a.log one";
-		Raise("txtKey_KeyDown", new KeyEventArgs(Keys.Return));
+		Raise("tbxFilterPhrase_KeyDown", new KeyEventArgs(Keys.Return));
 		Assert.AreEqual(1, View().Count);
 	}
 
