@@ -483,15 +483,6 @@ public class frmMain : System.Windows.Forms.Form {
 		DS.Clear();
 		if (DV.Table != null)
 			DV.Table.Clear();
-		DataGridTextBoxColumn txtFileName = new DataGridTextBoxColumn();
-		DataGridTextBoxColumn txtLine = new DataGridTextBoxColumn();
-		DataGridTextBoxColumn txtText = new DataGridTextBoxColumn();
-		txtFileName.MappingName = "FileName";
-		txtFileName.HeaderText = "FileName";
-        txtLine.MappingName = "Line";
-        txtLine.HeaderText = "Line";
-        txtText.MappingName = "Text";
-        txtText.HeaderText = "Text";
         DataTable1.Columns.Add("FileName");
         DataTable1.Columns.Add("Line");
         DataTable1.Columns.Add("Text");
@@ -662,19 +653,18 @@ public class frmMain : System.Windows.Forms.Form {
 		// Only the rows visible through the current filter are exported. A header line of column
 		// names comes first, and every value, including the last in a line, is followed by a
 		// semicolon. A value holding a semicolon or a quote is quoted, its quotes doubled.
-		DataView DView = DV;
 		// With no visible rows, nothing is written and no file is created.
-		if (DView.Count < 1)
+		if (DV.Count < 1)
 			return;
 		using (StreamWriter sw = new StreamWriter(fileName, false)) {
-			DataRowView RowView = DView[0];
+			DataRowView RowView = DV[0];
 			foreach(DataColumn Clmn in RowView.Row.Table.Columns) {
 				sw.Write(Clmn.ColumnName.ToString());
 				sw.Write(";");
 			}
 			sw.WriteLine();
-			for(int i=0;i<DView.Count;i++) {
-				RowView = DView[i];
+			for(int i=0;i<DV.Count;i++) {
+				RowView = DV[i];
 				foreach(DataColumn Clmn in RowView.Row.Table.Columns) {
 					string Value = RowView[Clmn.ToString()].ToString();
 					if (Value.IndexOf(';') >= 0 || Value.IndexOf('"') >= 0)
