@@ -42,7 +42,7 @@ public class frmMain : System.Windows.Forms.Form {
 		InitializeComponent();
 		GetPathHistory();
 		CheckAutoFilter();
-		Text = "LogLady " + AssemblyAttributes.AssemblyVersion.ToString().Remove(3) + " " + AssemblyAttributes.AssemblyCopyright.ToString();
+		Text = "LogLady " + AssemblyAttributes.AssemblyVersion.ToString().Remove(3) + " " + AssemblyAttributes.AssemblyCopyright;
 	}
 
 	protected override void Dispose( bool disposing ) {
@@ -496,7 +496,7 @@ public class frmMain : System.Windows.Forms.Form {
 					while (sr.Peek() > -1) {
 						try {
 							DataRow DR = DataTable1.NewRow();
-							DR["FileName"] = LViewItem.Text.ToString();
+							DR["FileName"] = LViewItem.Text;
 							DR["Line"] = Line.ToString();
 							Line ++;
 							DR["Text"] = sr.ReadLine();
@@ -659,7 +659,7 @@ public class frmMain : System.Windows.Forms.Form {
 		using (StreamWriter sw = new StreamWriter(fileName, false)) {
 			DataRowView RowView = DV[0];
 			foreach(DataColumn Clmn in RowView.Row.Table.Columns) {
-				sw.Write(Clmn.ColumnName.ToString());
+				sw.Write(Clmn.ColumnName);
 				sw.Write(";");
 			}
 			sw.WriteLine();
@@ -695,7 +695,7 @@ public class frmMain : System.Windows.Forms.Form {
 	private void btnBrowse_Click(object sender, EventArgs e) {
 		if (folderDialog.ShowDialog() == DialogResult.OK) {
 			if (!cboPath.Items.Contains(folderDialog.SelectedPath))
-				cboPath.Items.Add(folderDialog.SelectedPath.ToString());
+				cboPath.Items.Add(folderDialog.SelectedPath);
 			cboPath.SelectedItem = folderDialog.SelectedPath;
 			ClearResults();
 			GetData();
