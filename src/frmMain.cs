@@ -621,8 +621,6 @@ public class frmMain : System.Windows.Forms.Form {
 		if (HistoryFound == false) {
 			using (StreamWriter sw = new StreamWriter("logLady.cache", true)) {
 				sw.WriteLine(path);
-				if (!cboPath.Items.Contains(path))
-					cboPath.Items.Add(path);
 			}
 			cboPath.SelectedItem = path;
 		}
